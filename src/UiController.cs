@@ -369,7 +369,7 @@ public class UiController:MonoBehaviour, Wheel.OnRotationFinishedListener
                 if (!isRunning)
                 {
                     linesCount = 20;
-                    showPayLines.showLineNumber(linesCount);
+                    showPayLines.showLineNumbers(linesCount);
                     betSum = SlotsPreferences.Instance.Credits < maxBet * linesCount ? (int)(SlotsPreferences.Instance.Credits / linesCount) : maxBet;
                     totalBetSum = betSum * linesCount;
                     checkRefill();
@@ -472,6 +472,7 @@ public class UiController:MonoBehaviour, Wheel.OnRotationFinishedListener
             coinParticles.gameObject.SetActive(true);
             coinParticles.maxParticles = (int)freeCoins;
             coinParticles.Play();
+            StartCoroutine("closeParicles");
 
             SlotsPreferences.Instance.LastTime = DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond;
             for(int i = 0; i< 5; i++)
@@ -1029,6 +1030,7 @@ public class UiController:MonoBehaviour, Wheel.OnRotationFinishedListener
                 coinParticles.gameObject.SetActive(true);
                 coinParticles.maxParticles = (int)mWinning;
                 coinParticles.Play();
+                StartCoroutine("closeParicles");
                 StartCoroutine("WinLinesCoroutine", winResults);
                 winningsAdded = 0;
                 initialCredits = SlotsPreferences.Instance.Credits;
