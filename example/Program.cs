@@ -144,8 +144,11 @@ public static class Scene
         {
             return "nothing on screen is called '" + command + "'; the buttons are: " + string.Join(" ", buttons());
         }
+        TextMesh clicked = find(command)?.GetComponent<TextMesh>();
+        Host.Frame();
+        string revealed = clicked != null ? command + " shows " + clicked.text + Environment.NewLine : "";
         Host.Run(seconds);
-        return Screen();
+        return revealed + Screen();
     }
     private static IEnumerable<string> buttons()
     {
