@@ -21,9 +21,9 @@ public static class Scene
         }
         return made;
     }
-    private static TextMesh label(string name, string shown, GameObject parent = null, float x = 0, float y = 0)
+    private static TextMesh label(string name, string shown, GameObject parent = null)
     {
-        TextMesh mesh = make(name, parent, x, y).AddComponent<TextMesh>();
+        TextMesh mesh = make(name, parent).AddComponent<TextMesh>();
         mesh.text = shown;
         return mesh;
     }
@@ -132,29 +132,24 @@ public static class Scene
     {
         string[] words = command.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         float seconds = 1;
-        if (words.Length == 2 && words[0] == "wait" && float.TryParse(words[1], out seconds))
-        {
-        }else if (command == "back")
+        GameObject target = find(command);
+        if (command == "back")
         {
             Input.Press(KeyCode.Escape);
-        }else if (find(command)?.GetComponent<Collider2D>() != null)
+        }else if (target?.GetComponent<Collider2D>() != null)
         {
-            Input.Click(Camera.main.WorldToScreenPoint(find(command).transform.position));
-        }else
+            Input.Click(Camera.main.WorldToScreenPoint(target.transform.position));
+        }else if (words.Length != 2 || words[0] != "wait" || !float.TryParse(words[1], out seconds))
         {
-            return "nothing on screen is called '" + command + "'; the buttons are: " + string.Join(" ", buttons());
+            return "nothing on screen is called '" + command + "'; the buttons are: "
+                + string.Join(" ", UnityEngine.Object.FindObjectsOfType<Collider2D>().Select(c => c.name));
         }
-        TextMesh clicked = find(command)?.GetComponent<TextMesh>();
+        TextMesh clicked = target?.transform.parent == null ? null : target.GetComponent<TextMesh>();
         Host.Frame();
         string revealed = clicked != null ? command + " shows " + clicked.text + Environment.NewLine : "";
         Host.Run(seconds);
         return revealed + Screen();
     }
-    private static IEnumerable<string> buttons()
-    {
-        return UnityEngine.Object.FindObjectsOfType<Collider2D>().Select(c => c.name);
-    }
-
     public static string Screen()
     {
         List<string> lines = new List<string>();
