@@ -51,7 +51,7 @@ public class UiController:MonoBehaviour, Wheel.OnRotationFinishedListener
     private SlotsServerRequest request;
     private int adCounter;
     private minigame.MiniGameObjects miniGameObjComponent;
-    private float[] miniGameWinings;
+    private float[] miniGameWinnings;
     private ArrayList symbolSounds = new ArrayList();
     public GameObject[] freeCoinsLevelsObjects;
     public GameObject[] rightBorderObjects;
@@ -121,7 +121,7 @@ public class UiController:MonoBehaviour, Wheel.OnRotationFinishedListener
     void HandleOnWin(float[ ] amount)
     {
         dialogShown = false;
-        miniGameWinings = amount;
+        miniGameWinnings = amount;
         if (amount[0] > 0) 
         {
             initialCredits = SlotsPreferences.Instance.Credits;
@@ -162,7 +162,7 @@ public class UiController:MonoBehaviour, Wheel.OnRotationFinishedListener
         }
         playSound(loseSource);
         miniGameObjComponent.CloseMiniGame();
-        mWinning = miniGameWinings[0];
+        mWinning = miniGameWinnings[0];
         int decreaseAmount = (int)(Math.Abs(mWinning) * 0.02f / soundDuration);
         if(decreaseAmount < 1)
         {
@@ -184,7 +184,7 @@ public class UiController:MonoBehaviour, Wheel.OnRotationFinishedListener
         checkFreeSpin();
         miniGameObjComponent.CloseMiniGame();
         playSound(winSource);
-        mWinning += miniGameWinings[0];
+        mWinning += miniGameWinnings[0];
         paidTextMesh.text = mWinning + "";
         yield return new WaitForSeconds(0.9f);
         float noCalls = 12.5f;
@@ -472,7 +472,7 @@ public class UiController:MonoBehaviour, Wheel.OnRotationFinishedListener
             coinParticles.gameObject.SetActive(true);
             coinParticles.maxParticles = (int)freeCoins;
             coinParticles.Play();
-            StartCoroutine("closeParicles");
+            StartCoroutine("closeParticles");
 
             SlotsPreferences.Instance.LastTime = DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond;
             for(int i = 0; i< 5; i++)
@@ -845,7 +845,7 @@ public class UiController:MonoBehaviour, Wheel.OnRotationFinishedListener
             messageDialog.gameObject.SetActive(false);
         }
     }
-    IEnumerator messageCloseCourutine()
+    IEnumerator messageCloseCoroutine()
     {
         yield return new WaitForSeconds(2f);
         hideMessage();
@@ -936,7 +936,7 @@ public class UiController:MonoBehaviour, Wheel.OnRotationFinishedListener
         showPayLines.clearLines();
         startGame();
     }
-    IEnumerator closeParicles()
+    IEnumerator closeParticles()
     {
         yield return new WaitForSeconds(coinParticles.duration);
         coinParticles.gameObject.SetActive(false);
@@ -1030,7 +1030,7 @@ public class UiController:MonoBehaviour, Wheel.OnRotationFinishedListener
                 coinParticles.gameObject.SetActive(true);
                 coinParticles.maxParticles = (int)mWinning;
                 coinParticles.Play();
-                StartCoroutine("closeParicles");
+                StartCoroutine("closeParticles");
                 StartCoroutine("WinLinesCoroutine", winResults);
                 winningsAdded = 0;
                 initialCredits = SlotsPreferences.Instance.Credits;
