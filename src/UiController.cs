@@ -148,7 +148,7 @@ public class UiController:MonoBehaviour, Wheel.OnRotationFinishedListener
     void updateCamera()
     {
         float defaultAspectRatio =  Camera.main.rect.width / Camera.main.rect.height;
-        float currentAspectRatio =  (float)Screen.width / (float)Screen.height;
+        float currentAspectRatio =  (float)Screen.width / Screen.height;
         Camera.main.orthographicSize = Camera.main.orthographicSize *( defaultAspectRatio / currentAspectRatio);
     }
     IEnumerator DecScoreMiniGameCoroutine()
@@ -868,7 +868,7 @@ public class UiController:MonoBehaviour, Wheel.OnRotationFinishedListener
             {
                 GameObject auxSymbol = wheels[(int)pos.y].getSymbolAt((int)(2 * pos.x));
                 ((ArrayList)symbolsTransforms[j]).Add(auxSymbol.transform);
-                String name = ((SpriteRenderer)auxSymbol.GetComponent<SpriteRenderer>()).sprite.name;
+                String name = auxSymbol.GetComponent<SpriteRenderer>().sprite.name;
                 int number = int.Parse(Regex.Replace(name, "[^\\d]", ""));
                 prefabNr1 = int.Parse(Regex.Replace(((ResultItem)resultList[j]).resultData.name, "[^\\d]", ""));
                 ((ArrayList)symbolNumbers[j]).Add(number);
@@ -987,7 +987,6 @@ public class UiController:MonoBehaviour, Wheel.OnRotationFinishedListener
             stopSource = AddAudio("sounds/reel_stop", false, true, 1f);
         }
         playSound(stopSource);
-        ArrayList textsNames = new ArrayList();
         reelsResult[reelCount++] = new String[symbolNames.Count];
         int symCount = 0;
         foreach (String name in symbolNames) {
